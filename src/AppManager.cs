@@ -365,6 +365,7 @@ public class AppManager : MonoBehaviour
     {
         textchange.text = "新增試卷";
         importInputField.text = "";
+        json = false; // 回到鍵盤模式 (panel1)
         ShowHome(); // 回首頁
         panel1.SetActive(true);
         panel2.SetActive(false);
@@ -1011,6 +1012,8 @@ public void OnClick_ResetTimer()
         int pos = answerInput.caretPosition;
         // 將字母插入光標位置
         answerInput.text = answerInput.text.Insert(pos, charToAdd);
+        // 光標移到新字母後面 (自動補的空格已由 OnAnswerValueChanged 算進去)
+        answerInput.caretPosition += charToAdd.Length;
     }
 
     public void OnClick_KeyboardBackspace()
