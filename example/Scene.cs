@@ -79,26 +79,16 @@ public static class Scene
         Click("Back", check, app.OnClick_BackFromChecking);
 
         // 彈出視窗
-        app.jumpPopup = Popup("jumpPopup", root);
+        app.jumpPopup = Popup("jumpPopup", root, "textoutput", out app.textoutput,
+            ("ConfirmJump", app.ConfirmJump), ("CloseJumpWindow", app.CloseJumpWindow));
         app.jumpInput = Make("jumpInput", app.jumpPopup.transform).AddComponent<InputField>();
-        app.textoutput = Label("textoutput", app.jumpPopup.transform);
-        Click("ConfirmJump", app.jumpPopup.transform, app.ConfirmJump);
-        Click("CloseJumpWindow", app.jumpPopup.transform, app.CloseJumpWindow);
-        app.deletePopup = Popup("deletePopup", root);
-        app.deleteMessageText = Label("deleteMessageText", app.deletePopup.transform);
-        Click("ConfirmDelete", app.deletePopup.transform, app.ConfirmDelete);
-        Click("CloseDeletePopup", app.deletePopup.transform, app.CloseDeletePopup);
-        app.resumePopup = Popup("resumePopup", root);
-        app.resumeMessageText = Label("resumeMessageText", app.resumePopup.transform);
-        Click("ConfirmResume", app.resumePopup.transform, app.ConfirmResume);
-        Click("CancelResume", app.resumePopup.transform, app.CancelResume);
-        app.markConfirmPanel = Popup("markConfirmPanel", root);
-        app.markConfirmText = Label("markConfirmText", app.markConfirmPanel.transform);
-        Click("ConfirmMarkToggle", app.markConfirmPanel.transform, app.ConfirmMarkToggle);
-        Click("CloseMarkPopup", app.markConfirmPanel.transform, app.CloseMarkPopup);
-        app.tipPanel = Popup("tipPanel", root);
-        app.tipText = Label("tipText", app.tipPanel.transform);
-        Click("CloseTip", app.tipPanel.transform, app.OnClick_CloseTip);
+        app.deletePopup = Popup("deletePopup", root, "deleteMessageText", out app.deleteMessageText,
+            ("ConfirmDelete", app.ConfirmDelete), ("CloseDeletePopup", app.CloseDeletePopup));
+        app.resumePopup = Popup("resumePopup", root, "resumeMessageText", out app.resumeMessageText,
+            ("ConfirmResume", app.ConfirmResume), ("CancelResume", app.CancelResume));
+        app.markConfirmPanel = Popup("markConfirmPanel", root, "markConfirmText", out app.markConfirmText,
+            ("ConfirmMarkToggle", app.ConfirmMarkToggle), ("CloseMarkPopup", app.CloseMarkPopup));
+        app.tipPanel = Popup("tipPanel", root, "tipText", out app.tipText, ("CloseTip", app.OnClick_CloseTip));
 
         // 試卷列 Prefab: 放在未啟用的物件下，不在場景裡跑
         var prefabs = new GameObject("Prefabs");
@@ -134,10 +124,13 @@ public static class Scene
         return go;
     }
 
-    static GameObject Popup(string name, Transform parent)
+    // A popup starts closed: its message, then its buttons.
+    static GameObject Popup(string name, Transform parent, string messageName, out Text message, params (string name, UnityAction onClick)[] buttons)
     {
         GameObject popup = Make(name, parent);
         popup.SetActive(false);
+        message = Label(messageName, popup.transform);
+        foreach (var button in buttons) Click(button.name, popup.transform, button.onClick);
         return popup;
     }
 

@@ -117,8 +117,8 @@ public class CheckingTests : AppTest
         Assert.NotNull(Shown("deleteButton"));
         Assert.Null(Shown("markButton"));
         Assert.EndsWith("AddButton [button]", host.Screen().TrimEnd());
-        Run("click Manage");
-        Assert.Equal("markImage [image iconUnchecked #FFFFFFFF]", Shown("markImage"));
+        Run("click Manage", "click Export");
+        Assert.Equal("tipText \"尚未選取任何試卷\"", Shown("tipText"));
     }
 
     [Fact]
