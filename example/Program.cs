@@ -83,7 +83,9 @@ public class Host
         {
             Debug.LogError(e);
         }
-        if (!paused) EngineLoop.RunFrame(FrameTime, keys);
+        if (paused) return;
+        EngineLoop.RunFrame(FrameTime, keys);
+        EngineLoop.RunFrame(FrameTime); // a second frame, so the screen shows what settled after destroys
     }
 
     // Presses the N-th row, moves it in small steps onto the M-th row's place, and releases it.
