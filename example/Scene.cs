@@ -104,8 +104,9 @@ public static class Scene
         exam.exportButton = Click("exportButton", row.transform, null);
         exam.markButton = Click("markButton", row.transform, null);
         exam.markImage = Make("markImage", exam.markButton.transform).AddComponent<Image>();
-        exam.greenBlock = Make("greenBlock", row.transform).AddComponent<Image>().gameObject;
-        exam.greenBlock.GetComponent<Image>().color = Color.green;
+        Image greenBlock = Make("greenBlock", row.transform).AddComponent<Image>();
+        greenBlock.color = Color.green;
+        exam.greenBlock = greenBlock.gameObject;
         app.examButtonPrefab = row;
         return app;
     }
