@@ -351,6 +351,9 @@ public class AppManager : MonoBehaviour
             // here is what the following save writes.
             currentEditingExam.examName = inputName;
             currentEditingExam.answerKey = inputAnswer;
+            // 答案變短時，上次做到的題號不能超過最後一題
+            if (currentEditingExam.lastQuestionIndex >= inputAnswer.Length)
+                currentEditingExam.lastQuestionIndex = inputAnswer.Length - 1;
             currentEditingExam = null;
         }
 

@@ -20,6 +20,8 @@ public class DragController : MonoBehaviour, IPointerDownHandler, IDragHandler, 
     public static void ToggleGlobalDrag()
     {
         isDragEnabled = !isDragEnabled;
+        // A drag cut off by the toggle never reaches the reset in OnPointerUp.
+        isDraggingItem = false;
         Debug.Log("拖曳模式狀態: " + isDragEnabled);
     }
 

@@ -96,6 +96,11 @@ public class CheckingTests : AppTest
         Assert.Equal("questionIndexText \"第 3 / 7 題\"", Shown("questionIndexText"));
         Run("click Back", "click mainButton", "click CancelResume");
         Assert.Equal("questionIndexText \"第 1 / 7 題\"", Shown("questionIndexText"));
+
+        Run("click Next", "click Next", "click Back", "click exportButton", "click Clear", "click A", "click B", "click Confirm");
+        Assert.Equal("progressText \"(2/2)\"", Shown("progressText"));
+        Run("click mainButton", "key Return");
+        Assert.Equal("answerDisplay \"B\"", Shown("answerDisplay"));
     }
 
     [Fact]
