@@ -312,26 +312,25 @@ public class AppManager : MonoBehaviour
                                 .Replace(" ", "")
                                 .Replace("\n", "");
 
-        // True here means an error was found. Both checks run first, so both hints can show at
-        // once.
-        bool isValid = false; // 是否發現錯誤
+        // Both checks run first, so both hints can show at once.
+        bool hasError = false; // 是否發現錯誤
 
         // 1. 檢查名稱是否為空
         if (string.IsNullOrEmpty(inputName))
         {
             nameHintText.text = "請輸入試卷名稱";
-            isValid = true;
+            hasError = true;
         }
 
         // 2. 檢查答案是否為空
         if (string.IsNullOrEmpty(inputAnswer))
         {
             answerHintText.text = "請輸入答案內容";
-            isValid = true;
+            hasError = true;
         }
 
         // 3. 如果有錯誤，就不存檔
-        if (isValid == true)
+        if (hasError)
         {
             return; // 👈 這行就是煞車，沒過關就不准往下走
         }
