@@ -96,7 +96,6 @@ public static class Scene
         GameObject row = Make("ExamRow", prefabs.transform, RowHeight);
         ExamButton exam = row.AddComponent<ExamButton>();
         row.AddComponent<DragController>().currentTransform = (RectTransform)row.transform;
-        row.AddComponent<CanvasGroup>();
         exam.titleText = Label("titleText", row.transform);
         exam.progressText = Label("progressText", row.transform);
         exam.mainButton = Click("mainButton", row.transform, null);

@@ -549,9 +549,6 @@ public class AppManager : MonoBehaviour
             script.progressText.text = string.Format("({0}/{1})", nowQuestion, totalQuestion);
         }
 
-        //找開頭插件決定透明或者怎樣
-        CanvasGroup cg = newBtn.GetComponent<CanvasGroup>();
-
         if (data.isFinished)
         {
             // --- 這是已完成考卷 ---

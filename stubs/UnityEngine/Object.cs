@@ -133,8 +133,6 @@ namespace UnityEngine
             EngineLoop.invokes.Add((this, methodName, EngineLoop.clock + time));
     }
 
-    public class CanvasGroup : Component { }
-
     public class Sprite : Object { }
 
     [System.AttributeUsage(System.AttributeTargets.Field, AllowMultiple = true)]
