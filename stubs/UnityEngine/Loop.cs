@@ -97,16 +97,10 @@ namespace UnityEngine
         public static void Quit() => EngineLoop.QuitRequested = true;
     }
 
+    // There is no window here, so a requested size has nothing to act on.
     public static class Screen
     {
-        public static int width { get; private set; }
-        public static int height { get; private set; }
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
+        public static void SetResolution(int width, int height, bool fullscreen) { }
     }
 
     public static class Debug
